@@ -58,6 +58,7 @@ namespace PELDEBEX.Tests
                 Assert.Equal(Enumerable.Range(200, 1000).Select(i => i.ToString()), Line.CallerLog.DialedCalls.Select(call => call.Number));
                 Unload();
             }
+            Assert.Equal(1000, log.LoadList(true, out _).Count);
         }
     }
 }

@@ -74,6 +74,8 @@ namespace PELDEBEX.Tests
         {
             BusinessPanel panel = new BusinessPanel();
             Load();
+            Ring("INVITE 5551001", "Ann Lee is calling");
+            // an unmatched caller after a matched one selects nothing
             Click(Ring("INVITE 5550000", "5550000 is calling"));
             Click(Ring("INVITE 5552000", "Northwind Traders is calling"));
 

@@ -1,4 +1,3 @@
-using System;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
@@ -102,8 +101,10 @@ namespace PELDEBEX.Tests
             AssertLineClosed();
             Assert.Null(Actions.PerformAction(ModuleKeys.Phone_LineManager_Modules_LineManager, ActionKeys.Phone_LineManager_SupportedKeys_GetDeviceList, this, null));
 
-            RaiseConnectionStatus(Types.ConnectionStatus.Connected, null);
-            Assert.Throws<TimeoutException>(() => WaitFor(() => Line.Device));
+            // a handler still subscribed would step the progress before it reloads
+            FrmProgress progress = new FrmProgress();
+            RaiseConnectionStatus(Types.ConnectionStatus.Connected, progress);
+            Assert.Empty(((ListBox)progress.Controls["lstSteps"]).Items);
         }
     }
 }

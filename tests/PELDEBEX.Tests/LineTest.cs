@@ -134,6 +134,7 @@ namespace PELDEBEX.Tests
         {
             Task task = Task.Run(action);
             Form box = WaitFor(() => OpenForms<Form>().FirstOrDefault(form => form.GetType().Name == "MessageBoxForm" && form.Visible));
+            // Mono's message box keeps its text in a field of its own
             string shown = box.Text + ": " + box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
             box.Invoke(new Action(box.Close));
             Assert.True(task.Wait(10000));

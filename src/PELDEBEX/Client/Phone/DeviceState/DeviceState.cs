@@ -118,8 +118,11 @@ namespace PELDEBEX.Client.Phone.DeviceState
         {
             CallInfo callInfo;
             lock (m_calls)
-                if (!m_calls.TryGetValue(callId, out callInfo) || !m_calls.Remove(callId))
+            {
+                if (!m_calls.TryGetValue(callId, out callInfo))
                     return;
+                m_calls.Remove(callId);
+            }
             callInfo.CallStateHistory.Add(CallState.Disconnected);
             OnStateCallRemoved?.Invoke(this, 0, callId, callInfo);
         }
