@@ -63,11 +63,12 @@ namespace PELDEBEX.Client.Framework
         /// </summary>
         public static void OnModuleDisposed(BaseClass module)
         {
+            string key = KeyOf(module);
             lock (m_modules)
             {
                 BaseClass registered;
-                if (m_modules.TryGetValue(KeyOf(module), out registered) && registered == module)
-                    m_modules.Remove(KeyOf(module));
+                if (m_modules.TryGetValue(key, out registered) && registered == module)
+                    m_modules.Remove(key);
             }
         }
 
