@@ -24,34 +24,41 @@ namespace DialerHost
 			{
 				return;
 			}
-			// With no form yet, the new thread builds and shows it, so nothing more is done on
-			// this call.
-			if (this.m_dialer == null)
+			// One call at a time; the first waits until the dialer thread has shown the form, so
+			// a second call neither starts another thread nor shows the form from its own thread.
+			lock (this.m_loadLock)
 			{
-				Thread thread = new Thread(new ParameterizedThreadStart(this.CreateDialer));
-				// Windows Forms needs an STA thread. Application.Run gives the dialer its own
-				// message loop here.
-				thread.SetApartmentState(ApartmentState.STA);
-				thread.IsBackground = true;
-				thread.Name = "Dialer Handler";
-				thread.Start(o);
-				return;
-			}
-			// The form belongs to the dialer thread, so showing it from another thread must be
-			// marshalled through Invoke.
-			if (this.m_dialer.InvokeRequired)
-			{
-				if (this.mydLoadUI == null)
+				// With no form yet, the new thread builds and shows it, so nothing more is done on
+				// this call.
+				if (this.m_dialer == null)
 				{
-					this.mydLoadUI = new DialerFormController.DialerLoadHandler(this.ShowDialerFunc);
+					Thread thread = new Thread(new ParameterizedThreadStart(this.CreateDialer));
+					// Windows Forms needs an STA thread. Application.Run gives the dialer its own
+					// message loop here.
+					thread.SetApartmentState(ApartmentState.STA);
+					thread.IsBackground = true;
+					thread.Name = "Dialer Handler";
+					this.m_dialerShown.Reset();
+					thread.Start(o);
+					this.m_dialerShown.WaitOne();
+					return;
 				}
-				this.m_dialer.Invoke(this.mydLoadUI, new object[]
+				// The form belongs to the dialer thread, so showing it from another thread must be
+				// marshalled through Invoke.
+				if (this.m_dialer.InvokeRequired)
 				{
-					o
-				});
-				return;
+					if (this.mydLoadUI == null)
+					{
+						this.mydLoadUI = new DialerFormController.DialerLoadHandler(this.ShowDialerFunc);
+					}
+					this.m_dialer.Invoke(this.mydLoadUI, new object[]
+					{
+						o
+					});
+					return;
+				}
+				this.ShowDialerFunc(o);
 			}
-			this.ShowDialerFunc(o);
 		}
 
 		private void ShowDialerFunc(DialerLoadArgs o)
@@ -76,6 +83,7 @@ namespace DialerHost
 			this.m_dialer = new frmDialer(this.Device, this.CallerLog);
 			this.m_closePending = false;
 			this.m_dialer.FormClosing += this.dialer_FormClosing;
+			this.m_dialer.Shown += (sender, e) => this.m_dialerShown.Set();
 			this.m_dialer.ResetTimer();
 			if (dialerLoadArgs != null)
 			{
@@ -184,6 +192,10 @@ namespace DialerHost
 		private frmDialer m_dialer;
 
 		private bool m_closePending;
+
+		private readonly object m_loadLock = new object();
+
+		private readonly ManualResetEvent m_dialerShown = new ManualResetEvent(false);
 
 		private DialerFormController.DialerLoadHandler mydLoadUI;
 

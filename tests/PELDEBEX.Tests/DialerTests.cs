@@ -30,7 +30,10 @@ namespace PELDEBEX.Tests
         public void DialerLoad_opens_one_dialer_with_the_entries()
         {
             Load();
+            // a second DialerLoad right after the first shows the same window
+            Perform(ActionKeys.Phone_LineManager_SupportedKeys_DialerLoad, new DialerLoadArgs(CommonDB.Entries.Take(1).ToArray()));
             frmDialer dialer = OpenDialer(4);
+            Assert.Same(dialer, OpenForms<frmDialer>().Single());
             Assert.Equal(CommonDB.Entries, Items(dialer, "lstAddressBook"));
 
             // a user close only hides it; the next DialerLoad shows the same window with the new entries

@@ -2,6 +2,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using PELDEBEX.Client.Access.Cache.Shared;
 using PELDEBEX.Client.Config;
 using PELDEBEX.Client.Framework;
 using PELDEBEX.Client.Framework.Phone.LineManager.EventArgs;
@@ -96,9 +97,11 @@ namespace PELDEBEX.Tests
         public void CloseModule_unloads_the_line_and_stops_listening_to_the_shell()
         {
             Load();
+            Perform(ActionKeys.Phone_LineManager_SupportedKeys_DialerLoad, new DialerLoadArgs(CommonDB.Entries));
             Line.CloseModule();
-            while (NextStatus().IfEnabled) { }
+            // with the dialer open too, the line is down on return, and before the SIP manager closed, so no status came from the closing manager
             AssertLineClosed();
+            AssertStatus(NextStatus(), false, false, null);
             Assert.Null(Actions.PerformAction(ModuleKeys.Phone_LineManager_Modules_LineManager, ActionKeys.Phone_LineManager_SupportedKeys_GetDeviceList, this, null));
 
             // a handler still subscribed would step the progress before it reloads

@@ -23,14 +23,11 @@ namespace PELDEBEX.Client
 
             // the shell's status bar
             ManualResetEvent lineLoaded = new ManualResetEvent(false);
-            ManualResetEvent lineDown = new ManualResetEvent(false);
             lineManager.AddSupportedEvent(EventKeys.Phone_LineManager_EventKeys_LineStatusChanged, (key, sender, e) =>
             {
                 LineStatusArgs args = (LineStatusArgs)e;
                 Console.WriteLine("Line status: enabled={0}, connected={1}, account={2}", args.IfEnabled, args.IfConnected, args.Account);
                 lineLoaded.Set();
-                if (!args.IfEnabled)
-                    lineDown.Set();
                 return null;
             });
 
@@ -42,10 +39,8 @@ namespace PELDEBEX.Client
 
             Console.WriteLine("Press Enter to exit.");
             Console.ReadLine();
-            lineDown.Reset();
+            // unloads the line, closing the dialer
             lineManager.CloseModule();
-            // the line unloads on a thread of its own, closing the dialer
-            lineDown.WaitOne();
         }
     }
 }

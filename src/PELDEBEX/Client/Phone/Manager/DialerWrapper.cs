@@ -23,6 +23,10 @@ namespace PELDEBEX.Client.Phone.Manager
 
         private CloseDialerDelegate m_closeDialer;
 
+        private readonly object m_showLock = new object();
+
+        private readonly ManualResetEvent m_frmDialerShown = new ManualResetEvent(false);
+
         private IDeviceState m_device
         {
             get
@@ -51,30 +55,38 @@ namespace PELDEBEX.Client.Phone.Manager
             if (!CheckMediaAvailabitlity())
                 return;
 
-            // After the first show, m_frmDialer stays non-null until CloseDialer, so later calls
-            // reuse the existing form instead of starting another thread.
-            if (m_frmDialer == null)
+            // Calls are taken one at a time, and the first waits until the dialer thread has
+            // shown the form, so a second call can neither start another thread nor show the
+            // form from its own thread.
+            lock (m_showLock)
             {
-                // The form gets its own thread and message loop. IsBackground lets the process
-                // exit while this loop is still running.
-                Thread UIThread = new Thread(new ParameterizedThreadStart(ShowInThread));
-                UIThread.IsBackground = true;
-                UIThread.Name = "Phone Dialer";
-                UIThread.Start(args);
-            }
-            else
-            {
-                // The form belongs to the dialer thread, so calls from other threads must be
-                // marshalled with Invoke, which waits until the form has been shown.
-                if (m_frmDialer.InvokeRequired)
+                // After the first show, m_frmDialer stays non-null until CloseDialer, so later calls
+                // reuse the existing form instead of starting another thread.
+                if (m_frmDialer == null)
                 {
-                    // The delegate is created once and reused for later calls.
-                    if (m_showFrmDialer == null)
-                        m_showFrmDialer = new ShowFrmDialerDelegate(_showFrmDialer);
-                    m_frmDialer.Invoke(m_showFrmDialer, new object[] { args });
+                    // The form gets its own thread and message loop. IsBackground lets the process
+                    // exit while this loop is still running.
+                    Thread UIThread = new Thread(new ParameterizedThreadStart(ShowInThread));
+                    UIThread.IsBackground = true;
+                    UIThread.Name = "Phone Dialer";
+                    m_frmDialerShown.Reset();
+                    UIThread.Start(args);
+                    m_frmDialerShown.WaitOne();
                 }
                 else
-                    _showFrmDialer(args);
+                {
+                    // The form belongs to the dialer thread, so calls from other threads must be
+                    // marshalled with Invoke, which waits until the form has been shown.
+                    if (m_frmDialer.InvokeRequired)
+                    {
+                        // The delegate is created once and reused for later calls.
+                        if (m_showFrmDialer == null)
+                            m_showFrmDialer = new ShowFrmDialerDelegate(_showFrmDialer);
+                        m_frmDialer.Invoke(m_showFrmDialer, new object[] { args });
+                    }
+                    else
+                        _showFrmDialer(args);
+                }
             }
         }
 
@@ -106,6 +118,7 @@ namespace PELDEBEX.Client.Phone.Manager
             m_frmDialer = new frmDialer(m_device, (ICallHistory)m_callerLog);
             m_ifCloseFrmDialer = false;
             m_frmDialer.FormClosing += new System.Windows.Forms.FormClosingEventHandler(m_frmDialer_FormClosing);
+            m_frmDialer.Shown += (sender, shownArgs) => m_frmDialerShown.Set();
             m_frmDialer.ResetTimer();
 
             if (args != null)

@@ -221,11 +221,11 @@ namespace PELDEBEX.Client.Phone.Manager
 
         private void Load()
         {
-            // Load, Unload and Reload all run on separate threads, and this lock keeps a
-            // reconnect's unload and load from interleaving on the device fields.
-            using (TimedLock.Lock(m_deviceLock))
+            try
             {
-                try
+                // Load, Unload and Reload all run on separate threads, and this lock keeps a
+                // reconnect's unload and load from interleaving on the device fields.
+                using (TimedLock.Lock(m_deviceLock))
                 {
                     // The device must exist before the popup and call history are started, because
                     // both take LineManager.Instance.Device when they subscribe; with no
@@ -247,52 +247,60 @@ namespace PELDEBEX.Client.Phone.Manager
                     RaiseSupportedEvent(EventKeys.Phone_LineManager_EventKeys_LineStatusChanged, this, new LineStatusArgs(Global.Global.IfLineEnabled, Global.Global.IfLineConnected, Global.Global.LineAccount));
                     #endregion
                 }
-                catch (Exception ex)
-                {
-                    //status bar notify
-                    FrmProgress frm = new FrmProgress();
-                    frm.StartPosition = FormStartPosition.CenterParent;
-                    frm.Show("SIP层加载此方法异常!");
-                    StepArgs step_Eve = new StepArgs();
-                    step_Eve.Text = "SIP层加载此方法失败，请查看日志!";
-                    step_Eve.Status = StepStatus.Fail;
-                    frm.step(step_Eve.Clone());
-                    frm.Close();
+            }
+            catch (Exception ex)
+            {
+                // logged first, as the notice sends the user to the log
+                m_logger.Error("Fail to load sip phone", ex);
 
-                    m_logger.Error("Fail to load sip phone", ex);
-                }
-
+                //status bar notify
+                FrmProgress frm = new FrmProgress();
+                frm.StartPosition = FormStartPosition.CenterParent;
+                frm.Show("SIP层加载此方法异常!");
+                StepArgs step_Eve = new StepArgs();
+                step_Eve.Text = "SIP层加载此方法失败，请查看日志!";
+                step_Eve.Status = StepStatus.Fail;
+                frm.step(step_Eve.Clone());
+                // runs a message loop on this thread until the user closes the notice
+                Application.Run(frm);
             }
         }
 
         private void Unload()
         {
-            using (TimedLock.Lock(m_deviceLock))
+            try
             {
-                #region unload business modules
-
-                // close dialer
-                m_dialerWrapper.CloseDialer();
-
-                // disable caller notification
-                m_callerPopup.StopNotify();
-
-                // unload call history
-                if (m_callerLog != null)
+                using (TimedLock.Lock(m_deviceLock))
                 {
-                    m_callerLog.Close();
-                    m_callerLog = null;
+                    #region unload business modules
+
+                    // close dialer
+                    m_dialerWrapper.CloseDialer();
+
+                    // disable caller notification
+                    m_callerPopup.StopNotify();
+
+                    // unload call history
+                    if (m_callerLog != null)
+                    {
+                        m_callerLog.Close();
+                        m_callerLog = null;
+                    }
+                    #endregion
+
+                    UnloadDevice();
+
+                    #region fire connection status event
+                    Global.Global.IfLineEnabled = false;
+                    Global.Global.IfLineConnected = false;
+                    Global.Global.LineAccount = null;
+                    RaiseSupportedEvent(EventKeys.Phone_LineManager_EventKeys_LineStatusChanged, this, new LineStatusArgs(Global.Global.IfLineEnabled, Global.Global.IfLineConnected, Global.Global.LineAccount));
+                    #endregion
                 }
-                #endregion
-
-                UnloadDevice();
-
-                #region fire connection status event
-                Global.Global.IfLineEnabled = false;
-                Global.Global.IfLineConnected = false;
-                Global.Global.LineAccount = null;
-                RaiseSupportedEvent(EventKeys.Phone_LineManager_EventKeys_LineStatusChanged, this, new LineStatusArgs(Global.Global.IfLineEnabled, Global.Global.IfLineConnected, Global.Global.LineAccount));
-                #endregion
+            }
+            catch (Exception ex)
+            {
+                m_logger.Error("Fail to unload sip phone", ex);
             }
         }
 
@@ -420,8 +428,8 @@ namespace PELDEBEX.Client.Phone.Manager
 
             m_sipManager = SIPManager.instanceOf();
 
-            // m_device is assigned before InitDevice; if init throws, the device stays set but has
-            // no status handler attached.
+            // m_device is assigned before InitDevice; if init throws, it is cleared again and the
+            // line is reported as disabled.
             m_device = new DeviceState.DeviceState(new SIPDevice(deviceName, m_sipManager))
             {
                 DeviceDialingRules = DialingRules.Rules
@@ -451,6 +459,7 @@ namespace PELDEBEX.Client.Phone.Manager
             catch (Exception ex)
             {
                 m_logger.Error("Failed to initialize device", ex);
+                m_device = null;
             }
         }
         #endregion
@@ -465,9 +474,6 @@ namespace PELDEBEX.Client.Phone.Manager
                 try
                 {
                     m_device.CloseDevice();
-                    // Runs only when CloseDevice succeeds, yet the finally clears the field either
-                    // way.
-                    m_device.OnStateDeviceUpdated -= m_device_OnStateDeviceUpdated;
                 }
                 catch (Exception ex)
                 {
@@ -475,6 +481,7 @@ namespace PELDEBEX.Client.Phone.Manager
                 }
                 finally
                 {
+                    m_device.OnStateDeviceUpdated -= m_device_OnStateDeviceUpdated;
                     m_device = null;
                 }
             }
@@ -485,9 +492,7 @@ namespace PELDEBEX.Client.Phone.Manager
         {
             #region fire connection status event
             Global.Global.IfLineEnabled = true;
-            // Reads the field rather than newStatus; Unload nulls m_device under the lock, which
-            // this handler does not take.
-            Global.Global.IfLineConnected = m_device.DeviceStatus == DeviceStatus.Connected;
+            Global.Global.IfLineConnected = newStatus == DeviceStatus.Connected;
             RaiseSupportedEvent(EventKeys.Phone_LineManager_EventKeys_LineStatusChanged, this, new LineStatusArgs(Global.Global.IfLineEnabled, Global.Global.IfLineConnected, Global.Global.LineAccount));
             #endregion
         }
@@ -506,8 +511,8 @@ namespace PELDEBEX.Client.Phone.Manager
             // closing.
             ModuleInfoCollection.DefaultModule.RemoveSupportedEvent(EventKeys.Default_EventKeys_ConnectionStatus, OnConnectionStatus); 
 
-            // unload device
-            OnUnload(null, null, null);
+            // unload device, before the SIP manager it uses is closed below
+            Unload();
 
             if (m_sipManager != null)
             {
