@@ -52,7 +52,7 @@ namespace PELDEBEX.Client.Phone.Manager
         /// <param name="args">arguments</param>
         public void ShowFrmDialer(DialerLoadArgs args)
         {
-            if (!CheckMediaAvailabitlity())
+            if (!CheckMediaAvailability())
                 return;
 
             // Calls are taken one at a time, and the first waits until the dialer thread has
@@ -66,11 +66,11 @@ namespace PELDEBEX.Client.Phone.Manager
                 {
                     // The form gets its own thread and message loop. IsBackground lets the process
                     // exit while this loop is still running.
-                    Thread UIThread = new Thread(new ParameterizedThreadStart(ShowInThread));
-                    UIThread.IsBackground = true;
-                    UIThread.Name = "Phone Dialer";
+                    Thread uiThread = new Thread(new ParameterizedThreadStart(ShowInThread));
+                    uiThread.IsBackground = true;
+                    uiThread.Name = "Phone Dialer";
                     m_frmDialerShown.Reset();
-                    UIThread.Start(args);
+                    uiThread.Start(args);
                     m_frmDialerShown.WaitOne();
                 }
                 else
@@ -115,7 +115,7 @@ namespace PELDEBEX.Client.Phone.Manager
             DialerLoadArgs args = (DialerLoadArgs)e;
             // This runs on the new thread, so the form is created there and that thread owns its
             // handle.
-            m_frmDialer = new frmDialer(m_device, (ICallHistory)m_callerLog);
+            m_frmDialer = new frmDialer(m_device, m_callerLog);
             m_ifCloseFrmDialer = false;
             m_frmDialer.FormClosing += new System.Windows.Forms.FormClosingEventHandler(m_frmDialer_FormClosing);
             m_frmDialer.Shown += (sender, shownArgs) => m_frmDialerShown.Set();
@@ -131,13 +131,13 @@ namespace PELDEBEX.Client.Phone.Manager
 
         #endregion
 
-        #region CheckMediaAvailabitlity
+        #region CheckMediaAvailability
 
         /// <summary>
         /// Check media play device and capture device enabled.
         /// </summary>
         /// <returns></returns>
-        private bool CheckMediaAvailabitlity()
+        private bool CheckMediaAvailability()
         {
             //Check play and capture devices
 
