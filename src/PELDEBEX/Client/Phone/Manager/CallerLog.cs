@@ -46,7 +46,7 @@ namespace PELDEBEX.Client.Phone.Manager
         #endregion
 
         #region Properties
-        #region Intance
+        #region Instance
         /// <summary>
         /// CallerLog instance
         /// </summary>
@@ -151,10 +151,7 @@ namespace PELDEBEX.Client.Phone.Manager
             m_logList = new LogList<CallInfo>(strFilePath);
             bool bDecrypt;
 
-            IList<CallInfo> list = m_logList.LoadList(true, out bDecrypt);
-
-            List<CallInfo> callList = new List<CallInfo>();
-            callList.AddRange(list);
+            List<CallInfo> callList = new List<CallInfo>(m_logList.LoadList(true, out bDecrypt));
 
             if (callList.Count > m_maxCallHistory)
             {
@@ -259,7 +256,7 @@ namespace PELDEBEX.Client.Phone.Manager
         #endregion
 
         #region Handlers
-        #region m_OnStateCallRemoved
+        #region m_device_OnStateCallRemoved
         /// <summary>
         /// call removed from device
         /// </summary>

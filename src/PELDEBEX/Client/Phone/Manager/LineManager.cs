@@ -123,9 +123,9 @@ namespace PELDEBEX.Client.Phone.Manager
             }
         }
         #endregion
-        #region LineLog
+        #region CallerLog
         /// <summary>
-        /// Line call mannager
+        /// Call history
         /// </summary>
         public CallerLog CallerLog
         {
@@ -257,10 +257,10 @@ namespace PELDEBEX.Client.Phone.Manager
                 FrmProgress frm = new FrmProgress();
                 frm.StartPosition = FormStartPosition.CenterParent;
                 frm.Show("SIP层加载此方法异常!");
-                StepArgs step_Eve = new StepArgs();
-                step_Eve.Text = "SIP层加载此方法失败，请查看日志!";
-                step_Eve.Status = StepStatus.Fail;
-                frm.step(step_Eve.Clone());
+                StepArgs failStep = new StepArgs();
+                failStep.Text = "SIP层加载此方法失败，请查看日志!";
+                failStep.Status = StepStatus.Fail;
+                frm.step(failStep.Clone());
                 // runs a message loop on this thread until the user closes the notice
                 Application.Run(frm);
             }
@@ -465,7 +465,7 @@ namespace PELDEBEX.Client.Phone.Manager
         #endregion
         #region UnloadDevice
         /// <summary>
-        /// Unload a sip diveces
+        /// Unload the SIP device
         /// </summary>
         private void UnloadDevice()
         {
