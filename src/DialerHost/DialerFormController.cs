@@ -47,11 +47,11 @@ namespace DialerHost
 				// marshalled through Invoke.
 				if (this.m_dialer.InvokeRequired)
 				{
-					if (this.mydLoadUI == null)
+					if (this.m_showDialerHandler == null)
 					{
-						this.mydLoadUI = new DialerFormController.DialerLoadHandler(this.ShowDialerFunc);
+						this.m_showDialerHandler = new DialerFormController.DialerLoadHandler(this.ShowDialerFunc);
 					}
-					this.m_dialer.Invoke(this.mydLoadUI, new object[]
+					this.m_dialer.Invoke(this.m_showDialerHandler, new object[]
 					{
 						o
 					});
@@ -100,7 +100,7 @@ namespace DialerHost
 			if (mediaAvailability != AudioMedia.MediaAvailability.Available)
 			{
 				string text = string.Empty;
-				string @string = LanguageService.GetString(LanguageMessage.MISSING_MEDIA);
+				string caption = LanguageService.GetString(LanguageMessage.MISSING_MEDIA);
 				if (mediaAvailability == AudioMedia.MediaAvailability.MissingPlaybackDevice)
 				{
 					text = LanguageService.GetString(LanguageMessage.NO_PLAYBACK_DEVICE);
@@ -113,7 +113,7 @@ namespace DialerHost
 				{
 					text = LanguageService.GetString(LanguageMessage.NO_RECORDING_DEVICE);
 				}
-				PELDEBEXMessageBox.Show(text, @string, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				PELDEBEXMessageBox.Show(text, caption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				return false;
 			}
 			if (this.Device == null)
@@ -137,11 +137,11 @@ namespace DialerHost
 			}
 			if (this.m_dialer.InvokeRequired)
 			{
-				if (this.mydCloseUI == null)
+				if (this.m_closeDialerHandler == null)
 				{
-					this.mydCloseUI = new DialerFormController.CloseFormHandler(this.CloseDialerFunc);
+					this.m_closeDialerHandler = new DialerFormController.CloseFormHandler(this.CloseDialerFunc);
 				}
-				this.m_dialer.Invoke(this.mydCloseUI);
+				this.m_dialer.Invoke(this.m_closeDialerHandler);
 				return;
 			}
 			this.CloseDialerFunc();
@@ -197,9 +197,9 @@ namespace DialerHost
 
 		private readonly ManualResetEvent m_dialerShown = new ManualResetEvent(false);
 
-		private DialerFormController.DialerLoadHandler mydLoadUI;
+		private DialerFormController.DialerLoadHandler m_showDialerHandler;
 
-		private DialerFormController.CloseFormHandler mydCloseUI;
+		private DialerFormController.CloseFormHandler m_closeDialerHandler;
 
 		private delegate void DialerLoadHandler(DialerLoadArgs args);
 
